@@ -1,0 +1,194 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.InteropServices;
+using System.ServiceModel;
+using KSoSiiatBD;
+using KSoSiiatWCF;
+using Xunit;
+
+// Each job goes through KSoSiiat as the Delphi host calls it, against the KSoSiiatWCF stand-in hosted here.
+public class KSoSiiatTests : IDisposable
+{
+    private readonly int puerto;
+    private ServiceHost host;
+    private readonly StringWriter log = new StringWriter();
+    private readonly KSoSiiat kactus = new KSoSiiat();
+
+    public KSoSiiatTests()
+    {
+        var libre = new TcpListener(IPAddress.Loopback, 0);
+        libre.Start();
+        puerto = ((IPEndPoint)libre.LocalEndpoint).Port;
+        libre.Stop();
+        Console.SetOut(log);
+        host = Servidor.Iniciar(puerto);
+        kactus.Set_Appserver("localhost", puerto.ToString());
+    }
+
+    public void Dispose()
+    {
+        kactus.Dispose();
+        host.Abort();
+    }
+
+    private object[] Login(string usuario = "ana")
+    {
+        Assert.Equal(0, kactus.ProgramLogin(new object[] { usuario, "clave" }, out object salida, out string error));
+        Assert.Equal("", error);
+        return (object[])salida;
+    }
+
+    private void DropSessions()
+    {
+        host.Abort();
+        host = Servidor.Iniciar(puerto);
+    }
+
+    [Fact]
+    public void ProgramLogin_OpensSessionAndReturnsServerCode()
+    {
+        Assert.Equal(new object[] { "ana", "clave" }, Login());
+        Assert.Equal(1, kactus.ProgramLogin(new object[] { "" }, out object salida, out string error));
+        Assert.Contains("falta el usuario", error);
+    }
+
+    [Fact]
+    public void ProgramLogin_ServerGoneGivesZeroAndErrorText()
+    {
+        Login();
+        host.Abort();
+        Assert.Equal(0, kactus.ProgramLogin(new object[] { "ana" }, out object salida, out string error));
+        Assert.NotEmpty(error);
+    }
+
+    [Fact]
+    public void BuscarFechaServidor_ReturnsServerClock()
+    {
+        Assert.InRange(kactus.BuscarFechaServidor(), DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
+    }
+
+    [Fact]
+    public void Generic_SendsArrayAndDBNullAsEmptyItem()
+    {
+        Login();
+        Assert.Equal(2, kactus.Generic(new object[] { "P1", 7 }, out object salida));
+        Assert.Equal(new object[] { "P1", 7 }, salida);
+        Assert.Equal(1, kactus.Generic(DBNull.Value, out salida));
+        Assert.Equal(new object[] { "" }, salida);
+    }
+
+    [Fact]
+    public void ActualizarSalidas_AndAsignaEmpresa_ReachServer()
+    {
+        Login();
+        kactus.ActualizarSalidas("NOMINA01");
+        kactus.AsignaEmpresa(new object[] { "EMP9" });
+        Assert.Contains("ActualizarSalidas (ana): NOMINA01", log.ToString());
+        Assert.Contains("AsignaEmpresa (ana): EMP9", log.ToString());
+    }
+
+    [Fact]
+    public void BuscarPathProgramaArreglo_ReturnsServerOutput()
+    {
+        Login();
+        kactus.BuscarPathProgramaArreglo(new object[] { "PRG" }, "-x", "A", "U1", out object salida);
+        Assert.Equal(new object[] { "PRG", "-x", "A", "U1" }, salida);
+    }
+
+    [Fact]
+    public void GenerarRMT_And_EjecutarSQL_ReturnServerAnswer()
+    {
+        Login();
+        Assert.Equal(3, kactus.GenerarRMT(new object[] { 1, 2, 3 }));
+        Assert.Equal(0, kactus.EjecutarSQL(new object[] { "SELECT 1" }, out object salida, out string error));
+        Assert.Equal(new object[] { "SELECT 1" }, salida);
+        Assert.Equal("", error);
+    }
+
+    [Fact]
+    public void MidasRead_ReachesServerWithArguments()
+    {
+        Login();
+        object owner = "o", parametros = DBNull.Value;
+        Assert.Equal("AS_GetProviderNames (ana): ", kactus.AS_GetProviderNames());
+        Assert.Equal("AS_GetParams (ana): Prov, o", kactus.AS_GetParams("Prov", ref owner));
+        Assert.Equal("AS_RowRequest (ana): Prov, fila, 2, o", kactus.AS_RowRequest("Prov", "fila", 2, ref owner));
+        Assert.Equal("AS_DataRequest (ana): Prov, [a, b]", kactus.AS_DataRequest("Prov", new object[] { "a", "b" }));
+        Assert.Equal("AS_DataRequest (ana): Prov, []", kactus.AS_DataRequest("Prov", DBNull.Value));
+        Assert.Equal("AS_GetRecords (ana): Prov, -1, 0, , [], o",
+            kactus.AS_GetRecords("Prov", -1, out int recs, 0, null, ref parametros, ref owner));
+        Assert.Equal(1, recs);
+        Assert.Equal("", parametros);
+    }
+
+    [Fact]
+    public void AS_GetRecords_SendsArrayAsItIsAndSingleValueAsOneItem()
+    {
+        Login();
+        object owner = null, parametros = new object[] { "p1", "p2" };
+        Assert.Contains("SQL, [p1, p2]", (string)kactus.AS_GetRecords("Prov", 5, out int recs, 0, "SQL", ref parametros, ref owner));
+        Assert.Equal(2, recs);
+        parametros = 42;
+        Assert.Contains("SQL, [42]", (string)kactus.AS_GetRecords("Prov", 5, out recs, 0, "SQL", ref parametros, ref owner));
+        Assert.Equal(1, recs);
+    }
+
+    [Fact]
+    public void MidasWrite_ReturnsCountsOwnerDataAndParams()
+    {
+        Login();
+        object owner = "o", parametros = null;
+        Assert.Equal(DBNull.Value, kactus.AS_ApplyUpdates("Prov", new byte[] { 1, 2 }, -1, out int errores, ref owner));
+        Assert.Equal(0, errores);
+        Assert.Equal("o", owner);
+        kactus.AS_Execute("Prov", "DELETE X", ref parametros, ref owner);
+        Assert.Equal("DELETE X", parametros);
+        Assert.Contains("AS_ApplyUpdates (ana): Prov, System.Byte[], -1, o", log.ToString());
+    }
+
+    [Fact]
+    public void ServerFault_BecomesCOMExceptionWithItsMessage()
+    {
+        var error = Assert.Throws<COMException>(() => kactus.Generic(new object[] { "x" }, out object salida));
+        Assert.Contains("la sesión no tiene un login aceptado", error.Message);
+    }
+
+    [Fact]
+    public void LostSession_IsReopenedAndLoggedInAgain()
+    {
+        Login("luis");
+        DropSessions();
+        Assert.Equal(0, kactus.EjecutarSQL(new object[] { "SELECT 2" }, out object salida, out string error));
+        Assert.Equal(new object[] { "SELECT 2" }, salida);
+        Assert.Contains("EjecutarSQL (luis): SELECT 2", log.ToString());
+    }
+
+    [Fact]
+    public void LostSession_RefusedLoginThrowsServerError()
+    {
+        Login();
+        kactus.ProgramLogin(new object[] { "" }, out object salida, out string error);
+        DropSessions();
+        var fallo = Assert.Throws<COMException>(() => kactus.EjecutarSQL(new object[] { "x" }, out salida, out error));
+        Assert.Contains("falta el usuario", fallo.Message);
+    }
+
+    [Fact]
+    public void LostSession_CallWithoutRecoveryGivesInactivityMessage()
+    {
+        Login();
+        DropSessions();
+        var fallo = Assert.Throws<COMException>(() => kactus.Generic(new object[] { "x" }, out object salida));
+        Assert.Contains("El tiempo de inactividad ha sido superado", fallo.Message);
+    }
+
+    [Fact]
+    public void Dispose_ClosesSession()
+    {
+        Login();
+        kactus.Dispose();
+        Assert.Throws<COMException>(() => kactus.BuscarFechaServidor());
+    }
+}
