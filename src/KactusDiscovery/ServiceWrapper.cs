@@ -10,7 +10,7 @@ namespace KactusDiscovery
         public ServiceWrapper(string valueA, string valueB)
         {
             string address = "net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name.Substring(1);
-            Channel = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), address).CreateChannel();
+            Channel = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport), address).CreateChannel();
         }
     }
 }

@@ -24,7 +24,7 @@ namespace KSoSiiatWCF
         {
             var host = new ServiceHost(typeof(Servidor));
             string address = "net.tcp://localhost:" + puerto + "/KSoSiiatWCF";
-            host.AddServiceEndpoint(typeof(IKSoSiiatWCF), new NetTcpBinding(SecurityMode.None), address);
+            host.AddServiceEndpoint(typeof(IKSoSiiatWCF), new NetTcpBinding(SecurityMode.Transport), address);
             host.Open();
             Console.WriteLine("KSoSiiatWCF escuchando en " + address);
             return host;

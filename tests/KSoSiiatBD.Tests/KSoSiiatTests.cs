@@ -2,8 +2,10 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using System.Threading;
 using KSoSiiatBD;
 using KSoSiiatWCF;
 using Xunit;
@@ -13,7 +15,7 @@ public class KSoSiiatTests : IDisposable
 {
     private readonly int puerto;
     private ServiceHost host;
-    private readonly StringWriter log = new StringWriter();
+    private readonly Log log = new Log();
     private readonly KSoSiiat kactus = new KSoSiiat();
 
     public KSoSiiatTests()
@@ -45,6 +47,22 @@ public class KSoSiiatTests : IDisposable
         host.Abort();
         host = Servidor.Iniciar(puerto);
     }
+
+    // The server logs (runs) each call, then answers after the client's operation timeout.
+    private class Log : StringWriter
+    {
+        public int Espera;
+        public override void WriteLine(string linea) { base.WriteLine(linea); Thread.Sleep(Espera); }
+    }
+
+    private void ServerAnswersLate()
+    {
+        var canal = (IContextChannel)typeof(KSoSiiat).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(kactus);
+        canal.OperationTimeout = TimeSpan.FromMilliseconds(500);
+        log.Espera = 2000;
+    }
+
+    private int Veces(string texto) => log.ToString().Split(new[] { texto }, StringSplitOptions.None).Length - 1;
 
     [Fact]
     public void ProgramLogin_OpensSessionAndReturnsServerCode()
@@ -105,6 +123,10 @@ public class KSoSiiatTests : IDisposable
         Assert.Equal(0, kactus.EjecutarSQL(new object[] { "SELECT 1" }, out object salida, out string error));
         Assert.Equal(new object[] { "SELECT 1" }, salida);
         Assert.Equal("", error);
+        ServerAnswersLate();
+        var fallo = Assert.Throws<COMException>(() => kactus.EjecutarSQL(new object[] { "INSERT 1" }, out salida, out error));
+        Assert.Contains("El tiempo de inactividad ha sido superado", fallo.Message);
+        Assert.Equal(1, Veces("EjecutarSQL (ana): INSERT 1"));
     }
 
     [Fact]
@@ -146,6 +168,9 @@ public class KSoSiiatTests : IDisposable
         kactus.AS_Execute("Prov", "DELETE X", ref parametros, ref owner);
         Assert.Equal("DELETE X", parametros);
         Assert.Contains("AS_ApplyUpdates (ana): Prov, System.Byte[], -1, o", log.ToString());
+        ServerAnswersLate();
+        Assert.Throws<COMException>(() => kactus.AS_ApplyUpdates("Prov", new byte[] { 3 }, -1, out errores, ref owner));
+        Assert.Equal(2, Veces("AS_ApplyUpdates (ana)"));
     }
 
     [Fact]
@@ -160,9 +185,9 @@ public class KSoSiiatTests : IDisposable
     {
         Login("luis");
         DropSessions();
-        Assert.Equal(0, kactus.EjecutarSQL(new object[] { "SELECT 2" }, out object salida, out string error));
-        Assert.Equal(new object[] { "SELECT 2" }, salida);
-        Assert.Contains("EjecutarSQL (luis): SELECT 2", log.ToString());
+        object parametros = "p", owner = null;
+        Assert.Contains("AS_GetRecords (luis): Prov, 1, 0, SELECT 2, [p]",
+            (string)kactus.AS_GetRecords("Prov", 1, out int recs, 0, "SELECT 2", ref parametros, ref owner));
     }
 
     [Fact]
@@ -171,7 +196,8 @@ public class KSoSiiatTests : IDisposable
         Login();
         kactus.ProgramLogin(new object[] { "" }, out object salida, out string error);
         DropSessions();
-        var fallo = Assert.Throws<COMException>(() => kactus.EjecutarSQL(new object[] { "x" }, out salida, out error));
+        object parametros = "p", owner = null;
+        var fallo = Assert.Throws<COMException>(() => kactus.AS_GetRecords("Prov", 1, out int recs, 0, "x", ref parametros, ref owner));
         Assert.Contains("falta el usuario", fallo.Message);
     }
 

@@ -66,14 +66,8 @@ namespace KSoSiiatBD
 
                 return Result;
             }
-            catch (TimeoutException)
-            { InicializaServer();
-              object Result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                if (Result == null)
-                    return DBNull.Value;
-                return Result;
-            }
+            catch (TimeoutException e)
+            { throw new COMException(e.GetType().FullName + Message); }
             catch (Exception e)
             { throw new COMException(e.GetType().FullName + e.Message); }
         }
@@ -369,12 +363,7 @@ namespace KSoSiiatBD
                 pDataOUT = pdataOUT;
                 return iRet; }
             catch (TimeoutException e)
-            { InicializaServer();
-                object[] arDataIN = (object[])pDataIN;
-                object[] pdataOUT;
-                int iRet = com.EjecutarSQL(arDataIN, out pdataOUT, out pStError);
-                pDataOUT = pdataOUT;
-                return iRet;}
+            { throw new COMException(e.GetType().FullName + "  " + Message); }
             catch (Exception eE)
             { throw new COMException(eE.GetType().FullName + "  " + eE.Message); }
         }
