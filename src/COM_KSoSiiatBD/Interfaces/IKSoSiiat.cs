@@ -7,7 +7,7 @@ namespace KSoSiiatBD
     [Guid("870EDAEE-817D-499F-80A0-CB6BC54628F7")]
     public interface IKSoSiiat
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         Int32 ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         Int32 Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
