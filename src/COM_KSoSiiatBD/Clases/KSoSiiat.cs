@@ -78,7 +78,7 @@ namespace KSoSiiatBD
             if (Params is DBNull) Params = "";
 
             object[] ParamsData;
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
                 ParamsData = (object[])Params;
             else
             {
@@ -205,9 +205,8 @@ namespace KSoSiiatBD
           try
           {
             g_data_in = p_data_in;
-            object[] pDataIN = (object[])p_data_in;
             object[] pDataOUT;
-            int iRet = com.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
+            int iRet = com.ProgramLogin((object[])p_data_in, out pDataOUT, out p_txtError);
             p_data_out = pDataOUT;
 
             return iRet;
@@ -293,9 +292,8 @@ namespace KSoSiiatBD
         {
             try
             {
-                object[] arrPrograma = (object[])pArrPrograma;
                 object[] pdataOUT;
-                com.BuscarPathProgramaArreglo(arrPrograma, pStParams, pStTipUsua, pStCodUsua, out pdataOUT);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pdataOUT);
                 pDataOUT = pdataOUT;
             }
             catch (FaultException eFE)
@@ -312,9 +310,7 @@ namespace KSoSiiatBD
         {
             try
             {
-              object[] a_dataInicial = (object[])pDataIN;
-              int iRet = com.GenerarRMT(a_dataInicial);
-              return iRet;
+              return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException eFE)
             { throw new COMException(eFE.Message); }
@@ -330,8 +326,7 @@ namespace KSoSiiatBD
         {
             try
             {
-                object[] p_data_in = (object[])pDataIN;
-                com.AsignaEmpresa(p_data_in);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException eFE)
             { throw new COMException(eFE.Message); }
@@ -347,9 +342,8 @@ namespace KSoSiiatBD
         {
             try
             {
-              object[] arDataIN = (object[])pDataIN;
               object[] pdataOUT;
-              int iRet = com.EjecutarSQL(arDataIN, out pdataOUT, out pStError);
+              int iRet = com.EjecutarSQL((object[])pDataIN, out pdataOUT, out pStError);
               pDataOUT = pdataOUT;
               return iRet;
             }
@@ -357,9 +351,8 @@ namespace KSoSiiatBD
             { throw new COMException(eFE.Message); }
             catch (CommunicationException e)
             { InicializaServer();
-                object[] arDataIN = (object[])pDataIN;
                 object[] pdataOUT;
-                int iRet = com.EjecutarSQL(arDataIN, out pdataOUT, out pStError);
+                int iRet = com.EjecutarSQL((object[])pDataIN, out pdataOUT, out pStError);
                 pDataOUT = pdataOUT;
                 return iRet; }
             catch (TimeoutException e)
