@@ -10,7 +10,7 @@ using KSoSiiatBD;
 using KSoSiiatWCF;
 using Xunit;
 
-// Each job goes through KSoSiiat as the Delphi host calls it, against the KSoSiiatWCF stand-in hosted here.
+// Each test calls KSoSiiat as the Delphi host does, against the KSoSiiatWCF stand-in hosted here.
 public class KSoSiiatTests : IDisposable
 {
     private readonly int puerto;
